@@ -1,0 +1,3 @@
+public interface HitableObject {
+	void GetHit (float damage);
+}
