@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Survival;
-using Survival.Buildings;
+using static Survival.Buildings;
 
 // UnityAds
 using UnityEngine.Advertisements;

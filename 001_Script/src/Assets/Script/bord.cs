@@ -4,6 +4,9 @@ using UnityEngine;
 [Serializable]
 public partial class bord : MonoBehaviour
 {
+    public Camera cam;
+    public int type;
+
     public virtual void Start()
     {
         cam = (Camera) GameObject.FindGameObjectWithTag("MainCamera").GetComponent("Camera");

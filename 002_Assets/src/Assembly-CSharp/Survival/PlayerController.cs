@@ -1,7 +1,7 @@
 using UnityEngine.Advertisements;
 using UnityEngine;
 using UnityEngine.UI;
-using Items;
+using static Survival.Items;
 using UnityEngine.EventSystems;
 
 namespace Survival

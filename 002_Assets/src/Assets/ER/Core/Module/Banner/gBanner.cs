@@ -13,7 +13,7 @@ public class gBanner : MonoBehaviour {
 	protected Canvas CanvasBanner { get { return this.GetComponentInParent<Canvas>(); } }
 	public Image uiBannerImg;
 
-	private string bannerServerURL = "http://203.0.113.10/banners/";
+	public string bannerServerURL = "http://203.0.113.10/banners/";
 	protected string bannerAppURL = string.Empty;
 
 	void Start () {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using SolraNia;
-using SmthGame;
 
 namespace Survival {
 	public class Bonfire : MonoBehaviour {
