@@ -26,7 +26,12 @@ namespace Example {
 
 		static GameObject Go (string name, Transform parent = null, params Type[] components) {
 			GameObject go = new GameObject (name, components);
-			if (parent != null) go.transform.parent = parent;
+			if (parent != null) {
+				go.transform.parent = parent;
+				go.transform.localPosition = Vector3.zero;
+				go.transform.localRotation = Quaternion.identity;
+				go.transform.localScale = Vector3.one;
+			}
 			return go;
 		}
 		static GameObject Ui (string name, Transform parent, params Type[] components) {
@@ -261,7 +266,7 @@ namespace Example {
 			menu.saveDates = new Text[3];
 			for (int i = 0; i < 3; ++i) {
 				int slot = i;
-				menu.saveDates[i] = Btn (menu.savesLayer.transform, "Slot" + i, "", () => menu.OnLoadGame (slot)).GetComponentInChildren<Text> ();
+				menu.saveDates[i] = Btn (menu.savesLayer.transform, "Slot" + i, "", () => menu.OnLoadGame (slot)).transform.GetChild (0).GetComponent<Text> ();
 			}
 			Btn (menu.savesLayer.transform, "Back", "Back", menu.OnEscapeButton);
 
@@ -491,7 +496,7 @@ namespace Example {
 			game.saveDates = new Text[3];
 			for (int i = 0; i < 3; ++i) {
 				int slot = i;
-				game.saveDates[i] = Btn (game.savesGUI.transform, "Save" + i, "", () => game.OnSaveButton (slot)).GetComponentInChildren<Text> ();
+				game.saveDates[i] = Btn (game.savesGUI.transform, "Save" + i, "", () => game.OnSaveButton (slot)).transform.GetChild (0).GetComponent<Text> ();
 			}
 			Btn (game.savesGUI.transform, "CloseSaves", "Close", game.OnCloseSavesButton);
 
