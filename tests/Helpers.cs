@@ -11,8 +11,14 @@ namespace Tests {
 	// Each test: a fresh engine with the real scenes, PlayerPrefs in a temporary file, the main menu loaded
 	public abstract class GameTest : IDisposable {
 		readonly string prefs = Path.GetTempFileName ();
+		readonly TextWriter console = Console.Out;
+		readonly StringWriter output = new StringWriter ();
+
+		// What the game printed: logs, ads shown, addresses opened
+		protected string Output { get { return output.ToString (); } }
 
 		protected GameTest () {
+			Console.SetOut (output);
 			File.Delete (prefs);
 			Environment.SetEnvironmentVariable ("UNITY_PLAYERPREFS", prefs);
 			UnityEngine.Random.InitState (1);
@@ -21,6 +27,7 @@ namespace Tests {
 		}
 
 		public void Dispose () {
+			Console.SetOut (console);
 			File.Delete (prefs);
 			Assert.Empty (Engine.errors);
 		}

@@ -132,8 +132,7 @@ namespace UnityEngine {
 		public static void Frame () {
 			Input.NextFrame ();
 			Time.unscaledDeltaTime = Time.fixedDeltaTime;
-			foreach (MonoBehaviour mb in Live ())
-				if (!mb.started) { mb.started = true; Call (mb.start); }
+			StartNew ();
 			fixedTime += Time.fixedDeltaTime * Time.timeScale;
 			while (fixedTime >= Time.fixedDeltaTime - 1e-5f) {
 				fixedTime -= Time.fixedDeltaTime;
@@ -154,6 +153,13 @@ namespace UnityEngine {
 				pendingScene = null;
 				LoadScene (s);
 			}
+			// Start comes before the first frame is shown
+			StartNew ();
+		}
+
+		static void StartNew () {
+			foreach (MonoBehaviour mb in Live ())
+				if (!mb.started) { mb.started = true; Call (mb.start); }
 		}
 
 		public static void LoadScene (string name) {
