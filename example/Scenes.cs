@@ -121,9 +121,15 @@ namespace Example {
 				break;
 			case "Wall":
 			case "WallWindow":
-			case "WallDoor":
-				go.tag = part == "Wall" ? "Wall" : part == "WallWindow" ? "Window" : "Door Way";
+				go.tag = part == "Wall" ? "Wall" : "Window";
 				Box (go, new Vector3 (0, 1.5f, 0), new Vector3 (2.96f, 3f, 0.2f));
+				break;
+			case "WallDoor":
+				// Two posts and a lintel round a 1.5 m by 2.5 m opening for the door
+				go.tag = "Door Way";
+				Box (go, new Vector3 (-1.115f, 1.5f, 0), new Vector3 (0.73f, 3f, 0.2f));
+				Box (go, new Vector3 (1.115f, 1.5f, 0), new Vector3 (0.73f, 3f, 0.2f));
+				Box (go, new Vector3 (0, 2.75f, 0), new Vector3 (1.5f, 0.5f, 0.2f));
 				break;
 			case "Roof":
 				go.tag = "Roof";
