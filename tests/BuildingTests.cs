@@ -121,6 +121,7 @@ namespace Tests {
 		public void BonfireBurnsDownAndOpensCooking () {
 			NewGame ();
 			Give (Items.ItemType.Bonfire);
+			Bag.SetPluralItemCount (Items.ItemType.Meat, 6);
 			Choose ("Bonfire", 40, 35, 40, 0);
 			Place ();
 			Bonfire bonfire = B.bonfires[0].GetComponent<Bonfire> ();
@@ -130,6 +131,9 @@ namespace Tests {
 			Assert.Equal (Game.GameState.Bag, Game.Instance.state);
 			Assert.Contains ("[Grill x5]", Screen);
 			Assert.DoesNotContain ("[Torch x4]", Screen);
+			Run ("click Grill x5", "wait 3", "click Grill x1", "wait 1");
+			Assert.Equal (6, Bag.GetPluralItemCount (Items.ItemType.Grill));
+			Assert.Equal (0, Bag.GetPluralItemCount (Items.ItemType.Meat));
 			Run ("click CloseBag");
 			bonfire.timer = bonfire.lifeTime * 0.05f;
 			Run ("wait 1");
