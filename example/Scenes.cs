@@ -204,9 +204,9 @@ namespace Example {
 			go.tag = type.ToString ();
 			go.layer = EnemiesLayer;
 			go.GetComponent<Rigidbody> ().useGravity = false;
-			CapsuleCollider capsule = Collider<CapsuleCollider> (go, new Vector3 (0, 0.6f, 0));
+			CapsuleCollider capsule = Collider<CapsuleCollider> (go, new Vector3 (0, 0.8f, 0));
 			capsule.radius = 0.5f;
-			capsule.height = 1.2f;
+			capsule.height = 1.6f;
 			Animator animator = go.GetComponent<Animator> ();
 			animator.events.Add (new AnimationEvent { stateName = "Hitting", functionName = "HitTarget", time = 0.3f });
 			animator.events.Add (new AnimationEvent { stateName = "Hitting", functionName = "EndHitting", time = 0.6f });

@@ -146,7 +146,7 @@ namespace Tests {
 			Assert.NotNull (Find ("Tree_70"));
 			Assert.Null (Find ("Tree_72"));
 
-			Run ("goto 59 35 62", "wait 0.1");
+			Run ("goto 46.5 35 49.5", "turn 0", "wait 0.1");
 			Assert.Contains ("StoneProgress", Screen);
 			Run ("press Attack", "wait 10", "release Attack");
 			Assert.Equal (3, Bag.GetPluralItemCount (Items.ItemType.Stone));
