@@ -104,10 +104,8 @@ namespace UnityEngine {
 
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create (Texture2D texture, Rect rect, Vector2 pivot) {
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = "sprite " + texture.width + "x" + texture.height };
+			return new Sprite { texture = texture, name = "sprite " + texture.width + "x" + texture.height };
 		}
 	}
 
@@ -139,9 +137,8 @@ namespace UnityEngine {
 			bools[name] = value;
 			if (value && !was) Schedule (name, false);
 		}
-		public bool GetBool (string name) { return bools.TryGetValue (name, out bool b) && b; }
+		bool GetBool (string name) { return bools.TryGetValue (name, out bool b) && b; }
 		public void SetFloat (string name, float value, float dampTime, float deltaTime) { floats[name] = value; }
-		public float GetFloat (string name) { return floats.TryGetValue (name, out float f) ? f : 0; }
 
 		internal void Step () {
 			foreach (var p in pending.ToList ()) {

@@ -243,7 +243,7 @@ namespace UnityEngine {
 		public static float timeScale { get; set; } = 1;
 	}
 
-	public enum KeyCode { None, Escape, Return, Space }
+	public enum KeyCode { None, Escape }
 
 	public static class Input {
 		static HashSet<KeyCode> down = new HashSet<KeyCode> (), up = new HashSet<KeyCode> (), pending = new HashSet<KeyCode> ();
@@ -361,18 +361,13 @@ namespace UnityEngine {
 	public class WWW {
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds (5) };
 		readonly System.Threading.Tasks.Task<byte[]> task;
-		public string url { get; private set; }
-
 		public WWW (string url) {
-			this.url = url;
 			task = http.GetByteArrayAsync (url);
 		}
 		internal bool Wait () {
 			try { task.Wait (); } catch (Exception) { }
 			return true;
 		}
-		public bool isDone { get { return task.IsCompleted; } }
-		public string error { get { Wait (); return task.IsCompletedSuccessfully ? null : task.Exception?.InnerException?.Message; } }
 		public byte[] bytes { get { Wait (); return task.IsCompletedSuccessfully ? task.Result : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString (bytes); } }
 		public Texture2D texture { get { return Texture2D.FromPng (bytes); } }

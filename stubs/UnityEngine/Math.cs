@@ -169,7 +169,6 @@ namespace UnityEngine {
 		Vector3 dir;
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
 		public Ray (Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 GetPoint (float d) { return origin + dir * d; }
 	}
 
 	public struct LayerMask {

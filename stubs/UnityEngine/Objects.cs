@@ -268,7 +268,6 @@ namespace UnityEngine {
 			set { lr = par == null ? value : Quaternion.Inverse (par.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler (value); } }
-		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler (value); } }
 
 		public Transform parent {
 			get { return par; }
@@ -295,7 +294,6 @@ namespace UnityEngine {
 
 		public Vector3 TransformPoint (Vector3 p) { return position + rotation * Vector3.Scale (lossyScale, p); }
 		public Vector3 TransformPoint (float x, float y, float z) { return TransformPoint (new Vector3 (x, y, z)); }
-		public Vector3 TransformDirection (Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformPoint (Vector3 p) {
 			Vector3 v = Quaternion.Inverse (rotation) * (p - position), s = lossyScale;
 			return new Vector3 (v.x / s.x, v.y / s.y, v.z / s.z);

@@ -78,9 +78,8 @@ namespace UnityEngine {
 		public Vector3 velocity;
 		public bool isKinematic;
 		public bool useGravity = true;
-		public float mass = 1;
 		public RigidbodyConstraints constraints;
-		public void AddForce (Vector3 force) { velocity += force * (Time.fixedDeltaTime / mass); }
+		public void AddForce (Vector3 force) { velocity += force * Time.fixedDeltaTime; }
 	}
 
 	public struct RaycastHit {
@@ -88,7 +87,6 @@ namespace UnityEngine {
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform { get { return collider?.transform; } }
 	}
 
 	public static class Physics {

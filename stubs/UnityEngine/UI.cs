@@ -25,7 +25,7 @@ namespace UnityEngine.Events {
 namespace UnityEngine.EventSystems {
 	public class BaseEventData { }
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerDown, PointerUp }
 
 	public class EventTrigger : Behaviour {
 		public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
