@@ -38,7 +38,7 @@ namespace Tests {
 		protected static string Screen { get { return Host.Screen (); } }
 		protected static GameObject Find (string name) { return Engine.Objects.FirstOrDefault (g => g.name == name); }
 
-		// New game through Loading, started, the player at a point looking along a yaw
+		// New game through Loading, started from its start panel
 		protected static void NewGame () {
 			Run ("click NewGame", "wait 0.2", "click Start");
 		}
