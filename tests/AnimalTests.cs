@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Tests {
 	public class AnimalTests : GameTest {
-		static PlayerController Player { get { return PlayerController.Instance; } }
 		static Animal Get (string kind) { return Engine.Objects.Select (g => g.GetComponent<Animal> ()).FirstOrDefault (a => a != null && a.tag == kind); }
 
 		// The player turns to face the animal

@@ -5,8 +5,6 @@ using Xunit;
 
 namespace Tests {
 	public class BagTests : GameTest {
-		static PlayerController Player { get { return PlayerController.Instance; } }
-		static Inventory Bag { get { return PlayerController.Instance.inventory; } }
 
 		[Fact]
 		public void CraftingTakesItsTimeAndIngredientsAndClosingCancels () {

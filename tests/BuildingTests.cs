@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Tests {
 	public class BuildingTests : GameTest {
-		static Inventory Bag { get { return PlayerController.Instance.inventory; } }
 		static Building B { get { return Building.Instance; } }
 
 		// Chooses the item in the bag with the player at a point and yaw; the preview settles in one step

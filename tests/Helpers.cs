@@ -36,6 +36,8 @@ namespace Tests {
 			foreach (string c in commands) Host.Run (c);
 		}
 		protected static string Screen { get { return Host.Screen (); } }
+		protected static Survival.PlayerController Player { get { return Survival.PlayerController.Instance; } }
+		protected static Survival.Inventory Bag { get { return Player.inventory; } }
 		protected static GameObject Find (string name) { return Engine.Objects.FirstOrDefault (g => g.name == name); }
 
 		// New game through Loading, started from its start panel

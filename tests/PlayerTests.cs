@@ -6,8 +6,6 @@ using Xunit;
 
 namespace Tests {
 	public class PlayerTests : GameTest {
-		static PlayerController Player { get { return PlayerController.Instance; } }
-		static Inventory Bag { get { return PlayerController.Instance.inventory; } }
 
 		[Fact]
 		public void SaveToASlotAndLoadItBack () {
