@@ -136,13 +136,13 @@ namespace Example {
 				Box (go, Vector3.zero, new Vector3 (2.96f, 0.2f, 2.96f));
 				break;
 			case "Door":
-				Door door = go.AddComponent<Door> ();
-				door.joint = Go ("Joint", go.transform).transform;
-				door.joint.localPosition = new Vector3 (-0.75f, 0, 0);
+				// The leaf is the joint: its pivot at the hinge side of the opening
 				GameObject leaf = Go ("Door leaf", go.transform);
 				leaf.tag = "Door";
 				leaf.layer = BuildingsLayer;
-				Box (leaf, new Vector3 (0, 1.25f, 0), new Vector3 (1.5f, 2.5f, 0.1f));
+				leaf.transform.localPosition = new Vector3 (-0.75f, 0, 0);
+				Box (leaf, new Vector3 (0.75f, 1.25f, 0), new Vector3 (1.5f, 2.5f, 0.1f));
+				go.AddComponent<Door> ().joint = leaf.transform;
 				break;
 			case "Bonfire":
 				go.tag = "Bonfire";
@@ -213,7 +213,7 @@ namespace Example {
 			bool big = type == AnimalType.Bear || type == AnimalType.TRex || type == AnimalType.Triceratops;
 			NavMeshAgent agent = go.GetComponent<NavMeshAgent> ();
 			agent.speed = type == AnimalType.Sheep || type == AnimalType.Goat ? 3 : 4;
-			agent.stoppingDistance = big ? 1.5f : 1;
+			agent.stoppingDistance = big ? 1.5f : 1.2f;
 			Animal animal = go.GetComponent<Animal> ();
 			animal.aggressive = type == AnimalType.Wolf || type == AnimalType.Bear || type == AnimalType.Deinonychus || type == AnimalType.TRex;
 			animal.afraid = type == AnimalType.Sheep || type == AnimalType.Goat;

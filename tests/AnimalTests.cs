@@ -33,6 +33,10 @@ namespace Tests {
 			Vector3 sheepAt = sheep.transform.position;
 			Run ("goto " + (sheepAt.x + 3) + " 35 " + sheepAt.z, "wait 1");
 			Assert.True (Vector3.Distance (sheep.transform.position, Player.transform.position) > 4);
+			// A deinonychus that stops in front of a standing player bites too
+			Player.Health = Player.maxHealth;
+			Run ("goto 10 35 83.97", "wait 10");
+			Assert.True (Player.Health < Player.maxHealth);
 
 			// Far chunks hide their animals; back near they come back
 			Run ("goto 10 35 90", "wait 0.1");

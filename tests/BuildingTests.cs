@@ -105,15 +105,29 @@ namespace Tests {
 			Assert.Contains ("WALL", Screen);
 			Run ("click Destroy");
 			Assert.Empty (B.walls);
-			// Crouched over the floor: the floor goes with the door-way, its door and the roof on it
-			Run ("goto 50 34.4 51", "wait 0.04");
+			// A window in its place goes by itself; a second one goes with the floor
+			Give (Items.ItemType.WallWindow);
+			Choose ("WallWindow", 50, 35, 50, 0);
+			Place ();
+			Run ("goto 50 35 50.5", "wait 0.04");
+			Assert.Contains ("WINDOW", Screen);
+			Run ("click Destroy");
+			Assert.Empty (B.wallWindows);
+			Give (Items.ItemType.WallWindow);
+			Choose ("WallWindow", 50, 35, 50, 0);
+			Place ();
+			Assert.Single (B.wallWindows);
+			// Crouched beside the floor: the floor goes with the window, the door-way, its door and the roof on it
+			Run ("goto 48.6 34.4 53.4", "turn 90", "wait 0.04");
 			Assert.Contains ("FLOOR", Screen);
 			Run ("click Destroy");
 			Assert.Single (B.floors);
 			Assert.Empty (B.wallDoors);
 			Assert.Empty (B.doors);
 			Assert.Empty (B.roofs);
+			Assert.Empty (B.wallWindows);
 			Assert.Null (Find ("Door(Clone)"));
+			Assert.Null (Find ("WallWindow(Clone)"));
 		}
 
 		[Fact]
@@ -167,12 +181,19 @@ namespace Tests {
 		public void DoorOpensAwayFromThePlayerAndCloses () {
 			BuildRoom ();
 			Door door = B.doors[0].GetComponent<Door> ();
+			// The leaf the player looks at is the joint
+			Assert.Equal ("Door", door.joint.tag);
+			Assert.Same (door.transform, door.joint.parent);
 			Run ("goto 50 35 53.2", "turn 0", "wait 0.04", "click Action", "wait 1");
 			Assert.Equal (Door.DoorState.Opened, door.state);
-			// Swung away from the player, who stands on the -z side
+			// Swung away from the player, who stands on the -z side, out of the door-way
 			Assert.True (door.joint.TransformPoint (1.5f, 0, 0).z > door.joint.position.z + 1);
-			Run ("click Action", "wait 1");
+			Assert.DoesNotContain ("DOOR", Screen);
+			// Closed from beside the opened leaf, it stands in the door-way again
+			Run ("goto 51 35 55.45", "turn 270", "wait 0.04", "click Action", "wait 1");
 			Assert.Equal (Door.DoorState.Closed, door.state);
+			Run ("goto 50 35 53.2", "turn 0", "wait 0.04");
+			Assert.Contains ("DOOR", Screen);
 		}
 	}
 }

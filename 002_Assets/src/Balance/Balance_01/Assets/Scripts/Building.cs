@@ -784,6 +784,10 @@ namespace Survival
                 this.walls.Remove(building.transform);
                 Destroy(building);
 				break;
+                case "Window":
+                this.wallWindows.Remove(building.transform);
+                Destroy(building);
+				break;
                 case "Door Way":
 				this.DestroyDoorWay(building);
 				break;
