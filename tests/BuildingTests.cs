@@ -117,6 +117,8 @@ namespace Tests {
 			Choose ("WallWindow", 50, 35, 50, 0);
 			Place ();
 			Assert.Single (B.wallWindows);
+			// A floor stacked above goes with it too
+			B.floors.Add (((GameObject)Object.Instantiate (Resources.Load<GameObject> ("Buildings/Floor"), new Vector3 (50, 38, 53.4f), Quaternion.identity)).transform);
 			// Crouched beside the floor: the floor goes with the window, the door-way, its door and the roof on it
 			Run ("goto 48.6 34.4 53.4", "turn 90", "wait 0.04");
 			Assert.Contains ("FLOOR", Screen);

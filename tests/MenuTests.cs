@@ -148,6 +148,22 @@ namespace Tests {
 			Assert.Equal (Game.GameState.Lose, Game.Instance.state);
 			Run ("wait 2");
 			Assert.Equal (1, Music.volume);
+
+			// A music player and a UI sound player placed in a scene are the ones that play
+			Object.Destroy (Music.gameObject);
+			Object.Destroy (ui.gameObject);
+			Host.Frames (1);
+			GameObject placed = new GameObject ("MusicPlayer");
+			MusicPlayer music = placed.AddComponent<MusicPlayer> ();
+			music.audioSource = placed.AddComponent<AudioSource> ();
+			placed = new GameObject ("UISounds");
+			AudioSource sounds = placed.AddComponent<AudioSource> ();
+			placed.AddComponent<UISounds> ().audioSource = sounds;
+			Run ("click Menu");
+			Assert.Same (music, MusicPlayer.Instance);
+			Assert.Equal ("Sounds/click", sounds.clip.name);
+			Assert.Null (Find ("MusicPlayer(Clone)"));
+			Assert.Null (Find ("UISounds(Clone)"));
 		}
 
 		[Fact]

@@ -67,6 +67,9 @@ namespace Tests {
 			Run ("click Start", "wait 0.1");
 			Assert.Null (Find ("Tree_72"));
 			Assert.NotNull (Find ("Tree_73"));
+			// The refresh the load asked for is done: a step over the chunk's edge, within its 10 m margin, keeps the trees
+			Run ("goto 55 35 44", "wait 0.1");
+			Assert.NotNull (Find ("Tree_36"));
 		}
 
 		[Fact]
@@ -186,11 +189,13 @@ namespace Tests {
 			// Group (0, 0) is far: one combined mesh of its trees, two vertices each
 			Transform farGroup = Find ("__Location_00_00").transform;
 			MeshFilter far = farGroup.GetComponentInChildren<MeshFilter> ();
-			Assert.Equal (2 * 8, far.sharedMesh.vertices.Length);
+			Mesh combined = far.sharedMesh;
+			Assert.Equal (2 * 8, combined.vertices.Length);
 			Run ("goto 10 35 10", "wait 0.1");
 			Assert.NotNull (Find ("Tree_0"));
 			Assert.Null (Find ("Tree_72"));
 			Assert.Null (farGroup.GetComponentInChildren<MeshFilter> ());
+			Assert.True (combined == null);
 		}
 
 		[Fact]

@@ -59,6 +59,7 @@ namespace UnityEngine {
 			get { if (materials.Length == 0) materials = new[] { new Material () }; return materials[0]; }
 			set { materials = new[] { value }; }
 		}
+		public Material sharedMaterial { get { return material; } }
 	}
 
 	public class MeshRenderer : Renderer {

@@ -190,6 +190,8 @@ namespace UnityEngine {
 			} else if (o is Component c && !(c is Transform)) {
 				c.gameObject.components.Remove (c);
 				c.destroyed = true;
+			} else if (!(o is Component)) {
+				o.destroyed = true;
 			}
 		}
 

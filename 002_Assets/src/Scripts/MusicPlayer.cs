@@ -52,7 +52,7 @@ public class MusicPlayer : MonoBehaviour {
 		}
 	}
 	
-	void Avake () {
+	void Awake () {
 		if (instance == null)
 		{
 			instance = this;

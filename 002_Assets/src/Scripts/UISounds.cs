@@ -98,6 +98,7 @@ public class UISounds : MonoBehaviour {
 	void Awake () {
 		if (Instance == null) {
 			Instance = this;
+			Init ();
 			DontDestroyOnLoad (gameObject);
 		}
 	}

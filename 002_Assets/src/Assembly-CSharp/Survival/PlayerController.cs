@@ -244,7 +244,7 @@ namespace Survival
 					{
 						if (_oxygen > 0)
 						{
-							Oxygen -= Time.fixedDeltaTime;
+							Oxygen -= Time.deltaTime;
 						}
 						Level.Instance.UnderWater = true;
 					}
@@ -252,7 +252,7 @@ namespace Survival
 					{
 						if (_oxygen < 20)
 						{
-							Oxygen += 4 * Time.fixedDeltaTime;
+							Oxygen += 4 * Time.deltaTime;
 						}
 						Level.Instance.UnderWater = false;
 					}

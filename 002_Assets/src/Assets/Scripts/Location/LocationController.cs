@@ -224,6 +224,7 @@ public class LocationController : MonoBehaviour {
 			if(needUpdate || pos.x<playerLimitsMin.x || pos.z<playerLimitsMin.y || pos.x>playerLimitsMax.x || pos.z>playerLimitsMax.y){
 				//игрок зашел за границы. нужно обновить лоакацию
 				Refresh(PlayerController.Instance.transform.position);
+				needUpdate = false;
 			}
 		}
 	}

@@ -833,7 +833,7 @@ namespace Survival
                 }
 
                 var local = building.transform.InverseTransformPoint(o.transform.position);
-                var contains = Mathf.Abs(local.x) < 1.5f && Mathf.Abs(local.z) < 1.5f && local.y < 5 && local.z > -1.5f;
+                var contains = Mathf.Abs(local.x) < 1.5f && Mathf.Abs(local.z) < 1.5f && local.y < 5 && local.y > -1.5f;
 
                 if (contains)
                 {

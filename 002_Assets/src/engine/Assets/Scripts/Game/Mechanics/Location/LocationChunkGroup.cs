@@ -301,6 +301,7 @@ public class LocationChunkGoup {
 
 	private void SetCurrentTrees () {
 		if (farTreesParent != null) {
+			GameObject.Destroy(farTreesParent.GetComponent<MeshFilter>().sharedMesh);
 			GameObject.Destroy(farTreesParent.gameObject);
 		}
 
@@ -357,6 +358,7 @@ public class LocationChunkGoup {
 
 		if (!isTrue) {
 			if (farTreesParent != null) {
+				GameObject.Destroy(farTreesParent.GetComponent<MeshFilter>().sharedMesh);
 				GameObject.Destroy(farTreesParent.gameObject);
 			}
 			farTreesParent = new GameObject("FarTrees").transform;
@@ -376,8 +378,8 @@ public class LocationChunkGoup {
 			}
 			CombineInstance[] combine = new CombineInstance[farTrees.Count];
 
-			Material mainMaterial = gameObject.GetComponent<MeshRenderer>().material;
-			Mesh mainMesh = gameObject.GetComponent<MeshFilter>().mesh;
+			Material mainMaterial = gameObject.GetComponent<MeshRenderer>().sharedMaterial;
+			Mesh mainMesh = gameObject.GetComponent<MeshFilter>().sharedMesh;
 
 			for (int i = 0; i < farTrees.Count; i++) { 
 				combine[i].mesh = farTrees[i].removed ? null : mainMesh;
@@ -399,6 +401,7 @@ public class LocationChunkGoup {
 
 	private void SetFarTrees () {
 		if (farTreesParent != null) {
+			GameObject.Destroy(farTreesParent.GetComponent<MeshFilter>().sharedMesh);
 			GameObject.Destroy(farTreesParent.gameObject);
 		}
 
@@ -419,8 +422,8 @@ public class LocationChunkGoup {
 		
 		CombineInstance[] combine = new CombineInstance[trees.Count];
 
-		Material mainMaterial = gameObject.GetComponent<MeshRenderer>().material;
-		Mesh mainMesh = gameObject.GetComponent<MeshFilter>().mesh;
+		Material mainMaterial = gameObject.GetComponent<MeshRenderer>().sharedMaterial;
+		Mesh mainMesh = gameObject.GetComponent<MeshFilter>().sharedMesh;
 
 		for (int i = 0; i < trees.Count; i++) { 
 			combine[i].mesh = trees[i].removed ? null : mainMesh;
