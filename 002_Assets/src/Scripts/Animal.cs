@@ -203,8 +203,8 @@ namespace Survival{
                         agent.SetDestination(walkTargetPos);
                         character.Move(agent.desiredVelocity, false, false);
                         waitWalkTimer -= Time.fixedDeltaTime;
-                        distanceToTarget = (transform.position.x - walkTargetPos.x) * (transform.position.x - walkTargetPos.x) 
-                                                + (transform.position.z - walkTargetPos.z) * (transform.position.z - walkTargetPos.z);
+                        distanceToTarget = Mathf.Sqrt((transform.position.x - walkTargetPos.x) * (transform.position.x - walkTargetPos.x) 
+                                                + (transform.position.z - walkTargetPos.z) * (transform.position.z - walkTargetPos.z));
                         if(waitWalkTimer < 0 || distanceToTarget < attackDistanceMin){
                             if(distanceToPlayer > leaveDistance){
                                 Wait();

@@ -58,6 +58,7 @@ namespace Survival{
                 off = true;
             }else{
                 light.intensity = maxLightIntensity;
+                lightIntensity = maxLightIntensity;
                 flame.emissionRate = flameRate;
                 lightIntensitySpeed = 0;
                 off = false;

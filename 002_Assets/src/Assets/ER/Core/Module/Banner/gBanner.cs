@@ -62,6 +62,7 @@ public class gBanner : MonoBehaviour {
 			     while ((line = reader.ReadLine()) != null)
 			     {
 			     	string[] linePart = line.Split(';',',');
+			     	if (linePart.Length < 2) continue;
 			     	bannerImages.Add(linePart[0]);
 			     	bannerApps.Add(linePart[1]);
 			     	bannerCount++;
@@ -75,7 +76,7 @@ public class gBanner : MonoBehaviour {
 
 			uiBannerImg.sprite = Sprite.Create(currentBanner.texture,
 				new Rect(0, 0, currentBanner.texture.width, currentBanner.texture.height),
-				new Vector2(currentBanner.texture.width/2, currentBanner.texture.height/2));
+				new Vector2(0.5f, 0.5f));
 			this.CanvasBanner.enabled = true;
 			this.bannerAppURL = bannerApps[bannerIndex];
 
