@@ -17,7 +17,7 @@ public class LocationController : MonoBehaviour {
 	//размер чанка
 	public float chunkSize;
 	//массив групп чанков
-	private LocationChunkGoup[,] chunkGroop;
+	private LocationChunkGroup[,] chunkGroups;
 	//лимиты перемещения игрока, при выходе за которые, обновляется LocationController
 	private Vector2 playerLimitsMin;
 	private 	Vector2 playerLimitsMax;
@@ -192,7 +192,7 @@ public class LocationController : MonoBehaviour {
 
 		xGroupCount = xCount/2;
 		zGroupCount = zCount/2;
-		chunkGroop = new LocationChunkGoup[xGroupCount,zGroupCount];
+		chunkGroups = new LocationChunkGroup[xGroupCount,zGroupCount];
 
 		for(int i=0;i<xGroupCount;i++){
 			for(int j=0;j<zGroupCount;j++){
@@ -202,7 +202,7 @@ public class LocationController : MonoBehaviour {
 				Vector2 pos2 = new Vector2(transform.position.x,transform.position.z) 
 					+ 2*(i+1)*chunkSize*new Vector2(1f,0f) 
 					+ 2*(j+1)*chunkSize*new Vector2(0f,1f);
-				chunkGroop[i,j] = new LocationChunkGoup(pos1, pos2, i, j, this, trees, stones, bushes, animals);
+				chunkGroups[i,j] = new LocationChunkGroup(pos1, pos2, i, j, this, trees, stones, bushes, animals);
 			}
 		}
 
@@ -236,12 +236,12 @@ public class LocationController : MonoBehaviour {
 		float zIndexFloat = (newPos.z - transform.position.z)/(chunkSize*2);
 		int xIndex = Mathf.Clamp(Mathf.FloorToInt(xIndexFloat), 0, xGroupCount-1);
 		int zIndex = Mathf.Clamp(Mathf.FloorToInt(zIndexFloat), 0, zGroupCount-1);
-		int xSubIndex = newPos.x>chunkGroop[xIndex,zIndex].center.x ? 1 : 0;
-		int zSubIndex = newPos.z>chunkGroop[xIndex,zIndex].center.y ? 1 : 0;
+		int xSubIndex = newPos.x>chunkGroups[xIndex,zIndex].center.x ? 1 : 0;
+		int zSubIndex = newPos.z>chunkGroups[xIndex,zIndex].center.y ? 1 : 0;
 
 		//определяем лимиты перемещения, при которых следует перегенерировать локацию (игрок переходит в нову группу чанков)
-		playerLimitsMin = chunkGroop[xIndex,zIndex].chunks[xSubIndex,zSubIndex].minPosition-new Vector2(10f,10f);
-		playerLimitsMax = chunkGroop[xIndex,zIndex].chunks[xSubIndex,zSubIndex].maxPosition+new Vector2(10f,10f);
+		playerLimitsMin = chunkGroups[xIndex,zIndex].chunks[xSubIndex,zSubIndex].minPosition-new Vector2(10f,10f);
+		playerLimitsMax = chunkGroups[xIndex,zIndex].chunks[xSubIndex,zSubIndex].maxPosition+new Vector2(10f,10f);
 
 		//определяем что происходит вокруг игрока (индексы : какие чанки дальние, какие ближние, какие центральные)
 		LocationChunksMask mask = new LocationChunksMask(xIndex, zIndex, xSubIndex, zSubIndex);
@@ -256,7 +256,7 @@ public class LocationController : MonoBehaviour {
 						|| j==mask.maxGroupIndex[1]));
 				if(!isNear){
 					//делаем дистантный ландшафт для +2 чанков и самой далекой группы
-					chunkGroop[i,j].SetFar();
+					chunkGroups[i,j].SetFar();
 				}
 			}
 		}
@@ -268,13 +268,13 @@ public class LocationController : MonoBehaviour {
 				groupIndexes[0]<xGroupCount && 
 				groupIndexes[1]>-1 && 
 				groupIndexes[1]<zGroupCount){
-				chunkGroop[mask.nearGroups[i].groupIndexes[0], mask.nearGroups[i].groupIndexes[1]].SetNear(mask.nearGroups[i].chunks);
+				chunkGroups[mask.nearGroups[i].groupIndexes[0], mask.nearGroups[i].groupIndexes[1]].SetNear(mask.nearGroups[i].chunks);
 			}
 		}
 
 		//центральная группа
-		if(chunkGroop[mask.currentIndex[0],mask.currentIndex[1]].state!=LocationChunkGoup.LocationChunkGoupState.Current){
-			chunkGroop[mask.currentIndex[0],mask.currentIndex[1]].SetCurrent();
+		if(chunkGroups[mask.currentIndex[0],mask.currentIndex[1]].state!=LocationChunkGroup.LocationChunkGroupState.Current){
+			chunkGroups[mask.currentIndex[0],mask.currentIndex[1]].SetCurrent();
 		}
 	}
 	public void NeedUpdate(){

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using Survival;
 using Survival.Animals;
 
-public class LocationChunkGoup {
-	public enum LocationChunkGoupState {None, Current, Near, Far};
+public class LocationChunkGroup {
+	public enum LocationChunkGroupState {None, Current, Near, Far};
 
-	public LocationChunkGoupState state;
+	public LocationChunkGroupState state;
 	private Transform tform;
 
 	public Vector2 minPosition;
@@ -23,8 +23,8 @@ public class LocationChunkGoup {
 	public List<BushesPRMS> bushes;
 	public List<AnimalPRMS> animals;
 
-	public LocationChunkGoup(Vector2 _minPosition, Vector2 _maxPosition, int xIndex, int zIndex, LocationController _location, List<TreePRMS> readedTrees, List<StonesPRMS> readedStones, List<BushesPRMS> readedBushes, List<AnimalPRMS> readedAnimals) {
-		state = LocationChunkGoupState.None;
+	public LocationChunkGroup(Vector2 _minPosition, Vector2 _maxPosition, int xIndex, int zIndex, LocationController _location, List<TreePRMS> readedTrees, List<StonesPRMS> readedStones, List<BushesPRMS> readedBushes, List<AnimalPRMS> readedAnimals) {
+		state = LocationChunkGroupState.None;
 
 		minPosition = _minPosition;
 		maxPosition = _maxPosition;
@@ -75,17 +75,17 @@ public class LocationChunkGoup {
 	}
 
 	public void SetCurrent () {
-		if (state == LocationChunkGoupState.Current) return;
-		state = LocationChunkGoupState.Current;
+		if (state == LocationChunkGroupState.Current) return;
+		state = LocationChunkGroupState.Current;
 
 		SetCurrentTrees();
 		SetCurrentStones();
 		SetCurrentBushes();
-		SetCurremtAnimals();
+		SetCurrentAnimals();
 	}
 
 	public void SetNear (bool[,] chunkMask) {
-		state = LocationChunkGoupState.Near;
+		state = LocationChunkGroupState.Near;
 
 		SetNearTrees(chunkMask);
 		SetNearStones(chunkMask);
@@ -94,8 +94,8 @@ public class LocationChunkGoup {
 	}
 
 	public void SetFar () {
-		if (state == LocationChunkGoupState.Far) return;
-		state = LocationChunkGoupState.Far;
+		if (state == LocationChunkGroupState.Far) return;
+		state = LocationChunkGroupState.Far;
 
 		SetFarTrees();
 		SetFarStones();
@@ -103,7 +103,7 @@ public class LocationChunkGoup {
 		SetFarAnimals();
 	}
 
-	private void SetCurremtAnimals () {
+	private void SetCurrentAnimals () {
 		foreach (AnimalPRMS a in animals) {
 			List<AnimalPair> animalPairs = null;
 			switch (a.type) {
@@ -117,15 +117,15 @@ public class LocationChunkGoup {
 				case AnimalType.Triceratops: animalPairs = location.animalController.triceratopsesData.animalInstances; break;
 			}
 			if (animalPairs != null) {
-				bool minefine = false;
+				bool found = false;
 				foreach (AnimalPair b in animalPairs) {
 					if (b.parametrs.id == a.id) {
-						minefine = true;
+						found = true;
 						a.enabled = true;
 						break;
 					}
 				}
-				if (!minefine) {
+				if (!found) {
 					AnimalPair pair = new AnimalPair();
 					pair.parametrs = a;
 					a.enabled = true;
@@ -153,15 +153,15 @@ public class LocationChunkGoup {
 								case AnimalType.Triceratops: animalPairs = location.animalController.triceratopsesData.animalInstances; break;
 							}
 							if (animalPairs != null) {
-								bool minefine = false;
+								bool found = false;
 								foreach (AnimalPair b in animalPairs) {
 									if (b.parametrs.id == a.id) {
-										minefine = true;
+										found = true;
 										a.enabled = true;
 										break;
 									}
 								}
-								if (!minefine) {
+								if (!found) {
 									AnimalPair pair = new AnimalPair();
 									pair.parametrs = a;
 									a.enabled = true;
@@ -325,13 +325,13 @@ public class LocationChunkGoup {
 	}
 
 	private void SetNearTrees (bool[,] chunkMask) {
-		bool isTrue = true;
-		bool wasFather = false;
+		bool farTreesUpToDate = true;
+		bool hasFarChunks = false;
 		for (int x = 0; x < 2; x++) {
 			for (int y = 0; y < 2; y++) {
 				if (chunkMask[x, y]) {
 					if (chunks[x, y].treesParent == null) {
-						isTrue = false;
+						farTreesUpToDate = false;
 						chunks[x, y].treesParent = new GameObject("NearTrees_" + x + "_" + y).transform;
 						chunks[x, y].treesParent.position = new Vector3(center.x, 0, center.y);
 						chunks[x, y].treesParent.rotation = Quaternion.Euler(0, 0, 0);
@@ -345,18 +345,18 @@ public class LocationChunkGoup {
 						}
 					}
 				} else {
-					wasFather = true;
+					hasFarChunks = true;
 					if (chunks[x, y].treesParent != null) {
-						isTrue = false;
+						farTreesUpToDate = false;
 						GameObject.Destroy(chunks[x, y].treesParent.gameObject);
 					}
 				}
 			}
 		}
 
-		isTrue = isTrue && wasFather == (farTreesParent != null);
+		farTreesUpToDate = farTreesUpToDate && hasFarChunks == (farTreesParent != null);
 
-		if (!isTrue) {
+		if (!farTreesUpToDate) {
 			if (farTreesParent != null) {
 				GameObject.Destroy(farTreesParent.GetComponent<MeshFilter>().sharedMesh);
 				GameObject.Destroy(farTreesParent.gameObject);
