@@ -57,7 +57,7 @@ namespace Survival
 			switch (this.buildingType)
 			{
 			case Buildings.BuildingType.Bonfire:
-				this.isOK = this.BuilgingBonfire();
+				this.isOK = this.BuildingBonfire();
 				this.ResetTempItem(this.isOK);
 				break;
 			case Buildings.BuildingType.Floor:
@@ -107,33 +107,33 @@ namespace Survival
 
 		private TempBuildingItem CreateTempBuilding(Buildings.BuildingType type)
 		{
-			var i = (GameObject)null;
+			GameObject i = null;
 
 			switch (type)
 			{
 			case Buildings.BuildingType.Bonfire:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Bonfire"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Bonfire"));
 				break;
 			case Buildings.BuildingType.Floor:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Floor"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Floor"));
 				break;
 			case Buildings.BuildingType.Wall:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Wall"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Wall"));
 				break;
 			case Buildings.BuildingType.WallWindow:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/WallWindow"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/WallWindow"));
 				break;
 			case Buildings.BuildingType.WallDoor:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/WallDoor"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/WallDoor"));
 				break;
 			case Buildings.BuildingType.Roof:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Roof"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Roof"));
 				break;
 			case Buildings.BuildingType.Door:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Door"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Door"));
 				break;
 			case Buildings.BuildingType.Pumpkin:
-				i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Garden"));
+				i = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Garden"));
 				break;
 			}
 
@@ -161,50 +161,50 @@ namespace Survival
 		{
             if (this.isOK)
             {
-				var i = (GameObject)null;
+				GameObject i = null;
                 var type = Items.ItemType.Bonfire;
 
                 switch (this.buildingType)
 				{
 				case Buildings.BuildingType.Bonfire:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Bonfire"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Bonfire"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.Bonfire;
 					var bonfire = i.GetComponent<Bonfire>();
 					bonfire.timer = bonfire.lifeTime;
 					this.bonfires.Add(i.transform);
 					break;
 				case Buildings.BuildingType.Floor:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Floor"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Floor"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.Floor;
 					this.floors.Add(i.transform);
 					break;
 				case Buildings.BuildingType.Wall:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Wall"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Wall"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.Wall;
 					this.walls.Add(i.transform);
 					break;
 				case Buildings.BuildingType.WallWindow:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/WallWindow"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/WallWindow"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.WallWindow;
 					this.wallWindows.Add(i.transform);
 					break;
 				case Buildings.BuildingType.WallDoor:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/WallDoor"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/WallDoor"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.WallDoor;
 					this.wallDoors.Add(i.transform);
 					break;
 				case Buildings.BuildingType.Roof:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Roof"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Roof"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.Roof;
 					this.roofs.Add(i.transform);
 					break;
 				case Buildings.BuildingType.Door:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Door"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Door"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.Door;
 					this.doors.Add(i.transform);
 					break;
 				case Buildings.BuildingType.Pumpkin:
-					i = (GameObject)(Instantiate(Resources.Load<GameObject>("Buildings/Garden"), this.item.transform.position, this.item.transform.rotation));
+					i = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Garden"), this.item.transform.position, this.item.transform.rotation);
 					type = Items.ItemType.PumpkinGarden;
 					var garden = i.AddComponent<Garden>();
                         this.gardens.Add(garden);
@@ -225,7 +225,7 @@ namespace Survival
             }
 		}
 
-		private bool BuilgingBonfire()
+		private bool BuildingBonfire()
 		{
 			var hit = new RaycastHit();
 			var ray = Camera.main.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.3f, 0.0f));
@@ -283,7 +283,7 @@ namespace Survival
 					return false;
 				}
                 
-				var floor = (GameObject)null;
+				GameObject floor = null;
 
 				if (hit.collider.gameObject.layer == this.buildingsLayer && hit.collider.gameObject.tag == "Floor")
 				{
@@ -642,7 +642,7 @@ namespace Survival
 					return false;
 				}
                 
-				var garden = (GameObject)null;
+				GameObject garden = null;
 
 				if (hit.collider.gameObject.layer == this.buildingsLayer && hit.collider.gameObject.tag == "Garden")
 				{
