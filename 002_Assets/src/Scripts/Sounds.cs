@@ -64,7 +64,7 @@ public class Sounds {
 	/// Initializes a new instance of the <see cref="Sounds"/> class.
 	/// </summary>
 	public Sounds () {
-		soundEnabled = PlayerPrefs.GetInt ("SoundEnabled", 1) > 0 ? true : false;
-		musicEnabled = PlayerPrefs.GetInt ("MusicEnabled", 1) > 0 ? true : false;
+		soundEnabled = PlayerPrefs.GetInt ("SoundEnabled", 1) > 0;
+		musicEnabled = PlayerPrefs.GetInt ("MusicEnabled", 1) > 0;
 	}
 }

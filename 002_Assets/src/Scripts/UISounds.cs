@@ -25,7 +25,7 @@ public class UISounds : MonoBehaviour {
 	/// Load universal sound emitter
 	/// </summary>
 	private static void LoadInstance () {
-		GameObject uiSoundsGameObject = (GameObject)Instantiate (Resources.Load<GameObject>("UISounds"));
+		GameObject uiSoundsGameObject = Instantiate (Resources.Load<GameObject>("UISounds"));
 		Instance = uiSoundsGameObject.GetComponent<UISounds> ();
 		Instance.Init ();
 		DontDestroyOnLoad (uiSoundsGameObject);

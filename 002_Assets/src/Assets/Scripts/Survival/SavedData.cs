@@ -29,7 +29,7 @@ namespace Survival {
 			
 			XmlElement health = document.CreateElement("Health");
 			p.AppendChild(health);
-			health.InnerText = ((player.Health / player.maxHealth)).ToString("F4");
+			health.InnerText = (player.Health / player.maxHealth).ToString("F4");
 			
 
 			XmlElement satiety = document.CreateElement("Satiety");

@@ -53,7 +53,7 @@ namespace Survival {
 		public void StartArrow (Vector3 velocity) {
 			layerMask = 0;
 			foreach (int cl in collisionLayers) {
-				layerMask = layerMask | (1 << (cl & 31));
+				layerMask = layerMask | (1 << cl);
 			}
 
 			rigidbody = this.gameObject.GetComponent<Rigidbody>();
