@@ -40,10 +40,10 @@ namespace Tests {
 
 			// Far chunks hide their animals; back near they come back
 			Run ("goto 10 35 90", "wait 0.1");
-			Assert.True (wolf.isHidded);
+			Assert.True (wolf.isHidden);
 			Assert.False (wolf.skin.enabled);
 			Run ("goto 50 35 50", "wait 0.1");
-			Assert.False (wolf.isHidded);
+			Assert.False (wolf.isHidden);
 			Assert.True (wolf.skin.enabled);
 
 			wolf.GetHit (1000);

@@ -64,7 +64,7 @@ namespace Survival{
 
         public SkinnedMeshRenderer skin;
         
-        public bool isHidded{ get; private set; }
+        public bool isHidden{ get; private set; }
         public bool needHide;
 
         void Start () {
@@ -104,7 +104,7 @@ namespace Survival{
             if(Game.Instance.state != Game.GameState.Game){
                 return;
             }
-            if(isHidded){
+            if(isHidden){
                 return;
             }
             float distanceToPlayer = PlayerController.Instance != null ? Vector3.Distance(PlayerController.Instance.transform.position, transform.position) : -100f;
@@ -229,7 +229,7 @@ namespace Survival{
         }
 
         public void Hide(){
-            isHidded = true;
+            isHidden = true;
             m_Animator.enabled = false;
             skin.enabled = false;
             if(agent != null){
@@ -238,7 +238,7 @@ namespace Survival{
         }
 
         public void Unhide(){
-            isHidded = false;
+            isHidden = false;
             m_Animator.enabled = true;
             skin.enabled = true;
             if(agent != null){

@@ -37,9 +37,9 @@ public class AnimalController : MonoBehaviour {
 		foreach (AnimalPair pair in data.animalInstances) {
 			if (pair.animal == null) {
 				// A dead or lost animal is not respawned
-				if (pair.parametrs.enabled && !pair.spawned) {
-					GameObject go = (GameObject)Instantiate (data.prefab, pair.parametrs.position, Quaternion.identity);
-					go.name = data.prefab.name + "_" + pair.parametrs.id;
+				if (pair.parameters.enabled && !pair.spawned) {
+					GameObject go = (GameObject)Instantiate (data.prefab, pair.parameters.position, Quaternion.identity);
+					go.name = data.prefab.name + "_" + pair.parameters.id;
 					pair.animal = go.GetComponent<Animal> ();
 					pair.spawned = true;
 				}
@@ -48,16 +48,16 @@ public class AnimalController : MonoBehaviour {
 			if (pair.animal.IsDead) {
 				continue;
 			}
-			if (!pair.parametrs.enabled && !pair.animal.isHidded) {
+			if (!pair.parameters.enabled && !pair.animal.isHidden) {
 				// Not started yet: it hides itself in Start
 				if (pair.animal.agent == null) {
 					pair.animal.needHide = true;
 				} else {
 					pair.animal.Hide ();
 				}
-			} else if (pair.parametrs.enabled) {
+			} else if (pair.parameters.enabled) {
 				pair.animal.needHide = false;
-				if (pair.animal.isHidded) {
+				if (pair.animal.isHidden) {
 					pair.animal.Unhide ();
 				}
 			}

@@ -20,7 +20,7 @@ namespace Survival.Animals {
 	/// Location's parameters of an animal and the animal spawned for them
 	/// </summary>
 	public class AnimalPair {
-		public AnimalPRMS parametrs;
+		public AnimalPRMS parameters;
 		public Animal animal;
 		public bool spawned;
 	}

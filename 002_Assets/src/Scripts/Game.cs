@@ -294,7 +294,7 @@ public class Game : MonoBehaviour {
 		if (state != GameState.Lose) {
 			state = GameState.Lose;
 
-			LoseCallbackhanler ();
+			LoseCallbackHandler ();
 		}
 			
 	}
@@ -463,7 +463,7 @@ public class Game : MonoBehaviour {
 		ShowAd ();
 	}
 
-	private void LoseCallbackhanler() {
+	private void LoseCallbackHandler() {
 		Instance.state = GameState.Lose;
 		MusicPlayer.Instance.Play ();
 		MusicPlayer.Instance.MaxVolume ();

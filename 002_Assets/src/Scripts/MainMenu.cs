@@ -239,7 +239,7 @@ public class MainMenu : MonoBehaviour {
 		ShowAd ();
 	}
 
-	private void WaitingCallbackhanler () {
+	private void WaitingCallbackHandler () {
 		MusicPlayer.Instance.Play ();
 	}
 	

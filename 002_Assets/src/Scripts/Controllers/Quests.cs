@@ -4,14 +4,14 @@ namespace Survival {
 	public class Quests : MonoBehaviour {
 		public static Quests Instance;
 
-		private int cristalCount;
-		public int CristalCount {
+		private int crystalCount;
+		public int CrystalCount {
 			get {
-				return cristalCount;
+				return crystalCount;
 			}
 			set {
-				cristalCount = value;
-				Game.Instance.crystalCount.text = cristalCount.ToString() + '/' + crystalMaxCount.ToString();
+				crystalCount = value;
+				Game.Instance.crystalCount.text = crystalCount.ToString() + '/' + crystalMaxCount.ToString();
 			}
 		}
 		public int crystalMaxCount;

@@ -27,19 +27,19 @@ namespace Survival
 					Death();
 				}
 				_health = Mathf.Clamp(value, 0, maxHealth);
-				relativeHeath = _health / maxHealth;
-				Game.Instance.healthBar.fillAmount = relativeHeath;
-				Game.Instance.healthBarHighlight.SetActive(relativeHeath < 0.3f);
-				Game.Instance.healthBarTweener.Enabled = relativeHeath < 0.3f;
+				relativeHealth = _health / maxHealth;
+				Game.Instance.healthBar.fillAmount = relativeHealth;
+				Game.Instance.healthBarHighlight.SetActive(relativeHealth < 0.3f);
+				Game.Instance.healthBarTweener.Enabled = relativeHealth < 0.3f;
 				if (deltaHealth < 0)
 				{
-					redRectAlpha = Mathf.Clamp(redRectAlpha - deltaHealth / maxHealth * 5, Mathf.Max(0, 0.5f - relativeHeath), 1);
+					redRectAlpha = Mathf.Clamp(redRectAlpha - deltaHealth / maxHealth * 5, Mathf.Max(0, 0.5f - relativeHealth), 1);
 					Game.Instance.redRect.color = new Color(1, 1, 1, redRectAlpha);
 				}
 			}
 		}
 		float redRectAlpha;
-		float relativeHeath;
+		float relativeHealth;
 
 		float _satiety;
 		public float Satiety
@@ -78,11 +78,11 @@ namespace Survival
 			{
 				if (value <= 0)
 				{
-					isGipoxy = true;
+					isHypoxic = true;
 				}
 				else
 				{
-					isGipoxy = false;
+					isHypoxic = false;
 				}
 				_oxygen = Mathf.Clamp(value, 0, 20);
 				if (_oxygen < 19.9f)
@@ -184,7 +184,7 @@ namespace Survival
 		bool isAttack;
 		bool isDead;
 		bool isHungry;
-		bool isGipoxy;
+		bool isHypoxic;
 
 		[HideInInspector]
 		public float bowTargetLabelTimer;
@@ -239,7 +239,7 @@ namespace Survival
 
 				if (!isDead)
 				{
-					#region check gipoxia
+					#region check hypoxia
 					if (transform.position.y < 33.8f)
 					{
 						if (_oxygen > 0)
@@ -266,11 +266,11 @@ namespace Survival
 					{
 						Health -= 0.05f * maxHealth;
 					}
-					if (isGipoxy)
+					if (isHypoxic)
 					{
 						Health -= 0.1f * maxHealth;
 					}
-					if (!isHungry && !isGipoxy)
+					if (!isHungry && !isHypoxic)
 					{
 						Health += 0.00444444f * maxHealth;
 					}
@@ -537,9 +537,9 @@ namespace Survival
 
 		void UpdateRedRect(float deltaTime)
 		{
-			if (redRectAlpha > Mathf.Max(0, 0.5f - relativeHeath))
+			if (redRectAlpha > Mathf.Max(0, 0.5f - relativeHealth))
 			{
-				redRectAlpha = Mathf.Clamp(redRectAlpha - deltaTime * 0.5f, Mathf.Max(0, 0.5f - relativeHeath), 1);
+				redRectAlpha = Mathf.Clamp(redRectAlpha - deltaTime * 0.5f, Mathf.Max(0, 0.5f - relativeHealth), 1);
 				Game.Instance.redRect.color = new Color(1, 1, 1, redRectAlpha);
 			}
 		}
@@ -864,7 +864,7 @@ namespace Survival
 		{
 			if (Advertisement.IsReady("rewardedVideo"))
 			{
-				var options = new ShowOptions { resultCallback = HealthCallbackhanler };
+				var options = new ShowOptions { resultCallback = HealthCallbackHandler };
 				Advertisement.Show("rewardedVideo", options);
 			}
 		}
@@ -873,7 +873,7 @@ namespace Survival
 		{
 			if (Advertisement.IsReady("rewardedVideo"))
 			{
-				var options = new ShowOptions { resultCallback = SatietyCallbackhanler };
+				var options = new ShowOptions { resultCallback = SatietyCallbackHandler };
 				Advertisement.Show("rewardedVideo", options);
 			}
 		}
@@ -882,7 +882,7 @@ namespace Survival
 		{
 			if (Advertisement.IsReady("rewardedVideo"))
 			{
-				var options = new ShowOptions { resultCallback = ResCallbackhanler };
+				var options = new ShowOptions { resultCallback = ResCallbackHandler };
 				Advertisement.Show("rewardedVideo", options);
 			}
 		}
@@ -911,7 +911,7 @@ namespace Survival
 			}
 		}
 
-		private void HealthCallbackhanler(ShowResult result)
+		private void HealthCallbackHandler(ShowResult result)
 		{
 			switch (result)
 			{
@@ -932,7 +932,7 @@ namespace Survival
 			MusicPlayer.Instance.Play ();
 		}
 
-		private void ResCallbackhanler(ShowResult result)
+		private void ResCallbackHandler(ShowResult result)
 		{
 			switch (result)
 			{
@@ -958,7 +958,7 @@ namespace Survival
 			MusicPlayer.Instance.Play ();
 		}
 
-		private void SatietyCallbackhanler(ShowResult result)
+		private void SatietyCallbackHandler(ShowResult result)
 		{
 			switch (result)
 			{
@@ -980,7 +980,7 @@ namespace Survival
 			if (other.tag == "Crystal")
 			{
 				Debug.Log("Crystal");
-				Quests.Instance.CristalCount++;
+				Quests.Instance.CrystalCount++;
 				Destroy(other.gameObject);
 				UISounds.PlaySound("food");
 			}

@@ -119,7 +119,7 @@ public class LocationChunkGroup {
 			if (animalPairs != null) {
 				bool found = false;
 				foreach (AnimalPair b in animalPairs) {
-					if (b.parametrs.id == a.id) {
+					if (b.parameters.id == a.id) {
 						found = true;
 						a.enabled = true;
 						break;
@@ -127,7 +127,7 @@ public class LocationChunkGroup {
 				}
 				if (!found) {
 					AnimalPair pair = new AnimalPair();
-					pair.parametrs = a;
+					pair.parameters = a;
 					a.enabled = true;
 					animalPairs.Add(pair);
 				}
@@ -155,7 +155,7 @@ public class LocationChunkGroup {
 							if (animalPairs != null) {
 								bool found = false;
 								foreach (AnimalPair b in animalPairs) {
-									if (b.parametrs.id == a.id) {
+									if (b.parameters.id == a.id) {
 										found = true;
 										a.enabled = true;
 										break;
@@ -163,7 +163,7 @@ public class LocationChunkGroup {
 								}
 								if (!found) {
 									AnimalPair pair = new AnimalPair();
-									pair.parametrs = a;
+									pair.parameters = a;
 									a.enabled = true;
 									animalPairs.Add(pair);
 								}
